@@ -155,8 +155,9 @@ namespace SpgAsm
 
       // A fresh array holds at most ten names. An eleventh page would overflow it. Presenters
       // handed out earlier still hold the old array, which is why the loop below pushes the new
-      // one.
+      // one. The child presenters of an earlier call are dropped, so that none shows twice.
       _links = new string[10];
+      _presenters.Clear();
       int index = 0;
 
       // Call order sets the link numbers: the generator first, then the passwords page. A missing
@@ -265,15 +266,21 @@ namespace SpgAsm
     {
       DataSource ds = (DataSource)DataContext;
       ds.Instructions = string.Empty;
-      // Unlike the Passwords page, this always lists Applications and does not catch a failed page
-      // lookup.
-      ds.Links =
-        "/" + ds.GetPage("StartPage").GetName() + "|StartPage/\r" +
-        "\r" +
-        "/" + ds.GetPage("Identity").GetName() + "|Identity/\r" +
-        "/" + ds.GetPage("Applications").GetName() + "|Applications/\r" +
-        "/" + ds.GetPage("Settings").GetName() + "|Settings/\r" +
-        "/" + ds.GetPage("Help").GetName() + "|Help/";
+      // Unlike the Passwords page, this always lists Applications. As there, a failed page lookup
+      // (GetPage can return null) is swallowed, and Links keeps its earlier value.
+      try
+      {
+        ds.Links =
+          "/" + ds.GetPage("StartPage").GetName() + "|StartPage/\r" +
+          "\r" +
+          "/" + ds.GetPage("Identity").GetName() + "|Identity/\r" +
+          "/" + ds.GetPage("Applications").GetName() + "|Applications/\r" +
+          "/" + ds.GetPage("Settings").GetName() + "|Settings/\r" +
+          "/" + ds.GetPage("Help").GetName() + "|Help/";
+      }
+      catch (Exception)
+      {
+      }
     }
 
 
