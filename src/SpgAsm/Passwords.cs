@@ -685,7 +685,7 @@ namespace SpgAsm
       _toBeDeleted.Clear();
       OnPropertyChanged("ToBeDeleted");
 
-      FocusHelper.Focus(Button_4);
+      FocusHelper.Focus(applyButton);
 
       // Every path that completes returns true. OnApply and IsChangePossible both rely on this
       // result.
@@ -881,7 +881,7 @@ namespace SpgAsm
     /// <param name="e"></param>
     private void OnVisibilityChange(object sender, DependencyPropertyChangedEventArgs e)
     {
-      FocusHelper.Focus(Button_4);
+      FocusHelper.Focus(applyButton);
     }
 
 
