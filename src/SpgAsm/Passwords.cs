@@ -112,8 +112,7 @@ namespace SpgAsm
     public Array GetLinks()
     {
       // Ten empty entries: this page offers no numbered links of its own.
-      string[] links = new string[10];
-      return links;
+      return new string[10];
     }
 
     /// <summary>
@@ -605,7 +604,6 @@ namespace SpgAsm
     /// <param name="e"></param>
     private void OnDelete(object sender, RoutedEventArgs e)
     {
-      DataSource ds = (DataSource)DataContext;
       // Takes a snapshot of the selection first, so the removal loop does not walk SelectedItems
       // while items leave the list's source.
       Collection<SpgSelector.PasswordInfo> toBeRemoved = new Collection<SpgSelector.PasswordInfo>();
